@@ -1,5 +1,6 @@
 namespace App
 {
+    // A server's status: Keyword server, IsEnabled online, MaxResults build, PageSize sessions, MinScore disk used %.
     internal class FilterOptions
     {
         public string Keyword { get; set; }

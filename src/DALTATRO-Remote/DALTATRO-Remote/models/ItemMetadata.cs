@@ -2,6 +2,8 @@ using System;
 
 namespace App
 {
+    // A session: Title user, Subtitle host, Author state, Publisher client, Url idle text, Year idle minutes,
+    // ReleaseDate logon time, Isbn session id. Computers and search results: see HostQueries.
     internal class ItemMetadata
     {
         public string Title { get; set; }
