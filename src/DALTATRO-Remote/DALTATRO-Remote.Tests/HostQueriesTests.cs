@@ -84,6 +84,15 @@ namespace DALTATRO_Remote.Tests
         }
 
         [Fact]
+        public void ListingLargerThanThePipeBufferGivesEverySession()
+        {
+            Write("RDSH01", "quser.txt", new[] { " USERNAME              SESSIONNAME        ID  STATE   IDLE TIME  LOGON TIME" }
+                .Concat(Enumerable.Range(1, 1000).Select(i => $" user{i}                rdp-tcp#{i}           {i}  Active          .  12/10/2026 9:02 AM")).ToArray());
+
+            Assert.Equal(1000, HostQueries.QueryHostsParallel(new[] { "RDSH01" }, new string[0], new()).Count);
+        }
+
+        [Fact]
         public void ProbeGivesEachServerOneRow()
         {
             var probed = HostQueries.ProbeHosts(new[] { "RDSH01", "unknown" }).OrderBy(p => p.Keyword).ToList();

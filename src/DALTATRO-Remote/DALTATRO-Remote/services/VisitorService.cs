@@ -67,8 +67,9 @@ namespace App
                         RedirectStandardOutput = true, UseShellExecute = false, CreateNoWindow = true
                     };
                     using var proc = Process.Start(psi);
+                    var output = proc.StandardOutput.ReadToEndAsync();
                     if (!proc.WaitForExit(6000)) { try { proc.Kill(); } catch { } return; }
-                    var sessions = proc.StandardOutput.ReadToEnd()
+                    var sessions = output.Result
                         .Split('\n').Skip(1)
                         .Where(l => !string.IsNullOrWhiteSpace(l)).ToList();
 
@@ -280,11 +281,12 @@ namespace App
                         GraphicsConfig.QWINSTA_COMMAND_PREFIX + s)
                     { RedirectStandardOutput = true, UseShellExecute = false, CreateNoWindow = true };
                     using var proc = Process.Start(psi);
+                    var output = proc.StandardOutput.ReadToEndAsync();
                     bool exited = proc.WaitForExit(6000);
                     int visitorCount = 0;
                     if (exited)
                     {
-                        visitorCount = proc.StandardOutput.ReadToEnd().Split('\n')
+                        visitorCount = output.Result.Split('\n')
                             .Skip(1).Count(
                                 l => !string.IsNullOrWhiteSpace(l));
                     }
