@@ -70,7 +70,7 @@ namespace App
             status.Text = connected ? GraphicsConfig.DC_CONNECTED_TEXT : error;
 
             string ou = ConfigurationManager.AppSettings["SessionHostsOu"];
-            string[] gateways = ConfigurationManager.AppSettings["Gateways"].Split(',');
+            string[] gateways = ConfigurationManager.AppSettings["Gateways"]?.Split(',') ?? new string[0];
             var (hosts, found, probed) = await Task.Run(() =>
             {
                 Dictionary<string, string> addresses = HostQueries.GetDomainComputers(ou).ToDictionary(h => h.Title, h => h.Publisher);
