@@ -50,9 +50,9 @@ namespace DALTATRO_Remote.Tests
         public void SearchFindsPeopleByTheStartOfAccountNameOrMail()
         {
             ItemMetadata bob = Assert.Single(HostQueries.GetComputersByName("bjo"));
-            Assert.Equal(("bob.jones@daltatro.test", "bjones"), (bob.Title, bob.Category));
-            Assert.Equal("alovelace", Assert.Single(HostQueries.GetComputersByName("Ada Lov")).Category);
-            Assert.Equal("alovelace", Assert.Single(HostQueries.GetComputersByName("ada.love")).Category);
+            Assert.Equal(("bob.jones@daltatro.test", "bjones"), (bob.Name, bob.Account));
+            Assert.Equal("alovelace", Assert.Single(HostQueries.GetComputersByName("Ada Lov")).Account);
+            Assert.Equal("alovelace", Assert.Single(HostQueries.GetComputersByName("ada.love")).Account);
             Assert.Empty(HostQueries.GetComputersByName("*"));
             Assert.Empty(HostQueries.GetComputersByName("RDSH"));
         }
@@ -61,8 +61,8 @@ namespace DALTATRO_Remote.Tests
         public void SessionHostsAreTheEnabledComputersOfTheOu()
         {
             ItemMetadata host = Assert.Single(HostQueries.GetDomainComputers("SessionHosts"));
-            Assert.Equal(("RDSH01", "127.0.0.1"), (host.Title, host.Publisher));
-            Assert.Equal("FILE01", Assert.Single(HostQueries.GetDomainComputers("Servers")).Title);
+            Assert.Equal(("RDSH01", "127.0.0.1"), (host.Name, host.Address));
+            Assert.Equal("FILE01", Assert.Single(HostQueries.GetDomainComputers("Servers")).Name);
         }
     }
 }

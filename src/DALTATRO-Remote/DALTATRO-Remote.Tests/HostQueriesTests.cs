@@ -70,17 +70,17 @@ namespace DALTATRO_Remote.Tests
                 HostLogon(2, "bjones", "198.51.100.7"), HostLogon(1, "bjones", "198.51.100.8", 24));
 
             var sessions = HostQueries.QueryHostsParallel(new[] { "RDSH01", "unknown" }, new[] { Gateway })
-                .ToDictionary(s => s.Title);
+                .ToDictionary(s => s.Name);
 
             Assert.Equal(4, sessions.Count);
             ItemMetadata bob = sessions["bjones"], ada = sessions["alovelace"], carl = sessions["cdavis"], dora = sessions["ddavis"];
-            Assert.Equal(("RDSH01", "Active", "2", "198.51.100.7"), (bob.Subtitle, bob.Author, bob.Isbn, bob.Publisher));
-            Assert.Equal((".", 0), (bob.Url, bob.Year));
-            Assert.Equal(("Disc", "3", "203.0.113.5"), (ada.Author, ada.Isbn, ada.Publisher));
-            Assert.Equal(("1:05", 65), (ada.Url, ada.Year));
-            Assert.InRange(DateTime.Now - ada.ReleaseDate.Value, TimeSpan.FromHours(2.9), TimeSpan.FromHours(3.1));
-            Assert.Equal(("42", 42, null, null), (carl.Url, carl.Year, carl.Publisher, carl.ReleaseDate));
-            Assert.Equal((".", 0), (dora.Url, dora.Year));
+            Assert.Equal(("RDSH01", "Active", "2", "198.51.100.7"), (bob.Source, bob.State, bob.SessionId, bob.Address));
+            Assert.Equal((".", 0), (bob.IdleText, bob.IdleMinutes));
+            Assert.Equal(("Disc", "3", "203.0.113.5"), (ada.State, ada.SessionId, ada.Address));
+            Assert.Equal(("1:05", 65), (ada.IdleText, ada.IdleMinutes));
+            Assert.InRange(DateTime.Now - ada.LogonTime.Value, TimeSpan.FromHours(2.9), TimeSpan.FromHours(3.1));
+            Assert.Equal(("42", 42, null, null), (carl.IdleText, carl.IdleMinutes, carl.Address, carl.LogonTime));
+            Assert.Equal((".", 0), (dora.IdleText, dora.IdleMinutes));
         }
 
         [Fact]
@@ -95,10 +95,10 @@ namespace DALTATRO_Remote.Tests
         [Fact]
         public void ProbeGivesEachServerOneRow()
         {
-            var probed = HostQueries.ProbeHosts(new[] { "RDSH01", "unknown" }).OrderBy(p => p.Keyword).ToList();
+            var probed = HostQueries.ProbeHosts(new[] { "RDSH01", "unknown" }).OrderBy(p => p.Server).ToList();
 
-            Assert.Equal(new[] { "RDSH01", "unknown" }, probed.Select(p => p.Keyword));
-            Assert.All(probed, p => Assert.False(p.IsEnabled));
+            Assert.Equal(new[] { "RDSH01", "unknown" }, probed.Select(p => p.Server));
+            Assert.All(probed, p => Assert.False(p.IsOnline));
         }
     }
 }

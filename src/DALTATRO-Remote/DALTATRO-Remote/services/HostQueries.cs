@@ -164,14 +164,14 @@ namespace App
 
                         bag.Add(new ItemMetadata
                         {
-                            Title = user,
-                            Subtitle = h,
-                            Author = state,
-                            Publisher = clientIp,
-                            Url = idleText,
-                            Year = minutes,
-                            ReleaseDate = loginTime,
-                            Isbn = session,
+                            Name = user,
+                            Source = h,
+                            State = state,
+                            Address = clientIp,
+                            IdleText = idleText,
+                            IdleMinutes = minutes,
+                            LogonTime = loginTime,
+                            SessionId = session,
                         });
                     }
                 }
@@ -214,12 +214,12 @@ namespace App
 
                     result.Add(new ItemMetadata
                     {
-                        Title = machineName,
-                        Subtitle = GraphicsConfig.DIRECTORY_SOURCE_LABEL,
-                        Author = GraphicsConfig.DIRECTORY_COMPUTER_LABEL,
-                        Publisher = ip,
-                        Url = GraphicsConfig.EMPTY,
-                        Isbn = GraphicsConfig.EMPTY,
+                        Name = machineName,
+                        Source = GraphicsConfig.DIRECTORY_SOURCE_LABEL,
+                        State = GraphicsConfig.DIRECTORY_COMPUTER_LABEL,
+                        Address = ip,
+                        IdleText = GraphicsConfig.EMPTY,
+                        SessionId = GraphicsConfig.EMPTY,
                     });
                 }
             }
@@ -252,12 +252,12 @@ namespace App
                     if (!string.IsNullOrEmpty(title))
                         result.Add(new ItemMetadata
                         {
-                            Title = title,
-                            Category = account,
-                            Subtitle = GraphicsConfig.DIRECTORY_SOURCE_LABEL,
-                            Author = GraphicsConfig.FIELD_EMAIL,
-                            Url = GraphicsConfig.EMPTY,
-                            Isbn = GraphicsConfig.EMPTY,
+                            Name = title,
+                            Account = account,
+                            Source = GraphicsConfig.DIRECTORY_SOURCE_LABEL,
+                            State = GraphicsConfig.FIELD_EMAIL,
+                            IdleText = GraphicsConfig.EMPTY,
+                            SessionId = GraphicsConfig.EMPTY,
                         });
                 }
             }
@@ -283,10 +283,10 @@ namespace App
                     using var proc = Process.Start(psi);
                     var output = proc.StandardOutput.ReadToEndAsync();
                     bool exited = proc.WaitForExit(6000);
-                    int visitorCount = 0;
+                    int sessionCount = 0;
                     if (exited)
                     {
-                        visitorCount = output.Result.Split('\n')
+                        sessionCount = output.Result.Split('\n')
                             .Skip(1).Count(
                                 l => !string.IsNullOrWhiteSpace(l));
                     }
@@ -305,9 +305,9 @@ namespace App
                         ulong free = (ulong)drive[DiskConfig.FREE_SPACE_FIELD];
                         diskUsed = Math.Round((double)(size - free) / size * 100.0, 1);
                     }
-                    bag.Add(new FilterOptions { Keyword = s, IsEnabled = true, MaxResults = build, PageSize = visitorCount, MinScore = diskUsed });
+                    bag.Add(new FilterOptions { Server = s, IsOnline = true, Build = build, SessionCount = sessionCount, DiskUsed = diskUsed });
                 }
-                catch { bag.Add(new FilterOptions { Keyword = s, IsEnabled = false }); }
+                catch { bag.Add(new FilterOptions { Server = s, IsOnline = false }); }
             })).ToArray());
             return bag.ToList();
         }

@@ -73,22 +73,22 @@ namespace App
             string[] gateways = ConfigurationManager.AppSettings["Gateways"]?.Split(',') ?? new string[0];
             var (hosts, found, probed) = await Task.Run(() =>
             {
-                Dictionary<string, string> addresses = HostQueries.GetDomainComputers(ou).ToDictionary(h => h.Title, h => h.Publisher);
+                Dictionary<string, string> addresses = HostQueries.GetDomainComputers(ou).ToDictionary(h => h.Name, h => h.Address);
                 var named = HostQueries.QueryHostsParallel(addresses.Keys, gateways)
-                    .Select(s => new object[] { s.Title, UserDirectory.GetDisplayName(s.Title), s.Subtitle, s.Author, s.Publisher, s.Url, s.ReleaseDate?.ToString("g"), s.Isbn })
+                    .Select(s => new object[] { s.Name, UserDirectory.GetDisplayName(s.Name), s.Source, s.State, s.Address, s.IdleText, s.LogonTime?.ToString("g"), s.SessionId })
                     .ToList();
                 return (addresses, named, HostQueries.ProbeHosts(addresses.Keys));
             });
             Fill(sessions, found);
-            Fill(servers, probed.Select(s => new object[] { s.Keyword, hosts[s.Keyword],
-                s.IsEnabled ? GraphicsConfig.ONLINE_TEXT : GraphicsConfig.OFFLINE_TEXT, s.MaxResults, s.PageSize, s.MinScore }));
+            Fill(servers, probed.Select(s => new object[] { s.Server, hosts[s.Server],
+                s.IsOnline ? GraphicsConfig.ONLINE_TEXT : GraphicsConfig.OFFLINE_TEXT, s.Build, s.SessionCount, s.DiskUsed }));
             refresh.Enabled = true;
         }
 
         private async void Search(string name)
         {
             List<ItemMetadata> found = await Task.Run(() => HostQueries.GetComputersByName(name));
-            Fill(results, found.Select(r => new object[] { r.Title, r.Category }));
+            Fill(results, found.Select(r => new object[] { r.Name, r.Account }));
         }
 
         private async void ShowDetails(DataGridView grid, int accountColumn)
