@@ -16,8 +16,8 @@ namespace App
         public const string PEOPLE_CONTACT_PROPERTY_TITLE = "title";
         public const string PEOPLE_CONTACT_PROPERTY_MAIL = "mail";
         public const string PEOPLE_CONTACT_PROPERTY_MANAGER = "manager";
-        public const string PEOPLE_CONTACT_PROPERTY_SAM_LDAP = "(&(sAMAccountType=805306368)(sAMAccountName=";
-        public const string PEOPLE_CONTACT_PROPERTY_CLOSE = "))";
+        public const string PEOPLE_CONTACT_FILTER_SAM = "(&(sAMAccountType=805306368)(sAMAccountName=";
+        public const string PEOPLE_CONTACT_FILTER_CLOSE = "))";
 
         public const string FIELD_SAM = "Account";
         public const string FIELD_DISPLAY = "Display name";
@@ -34,16 +34,16 @@ namespace App
         public const string DIRECTORY_COMPUTERS_FILTER_CLOSE = "))";
         public const string DIRECTORY_COMPUTERS_PROPERTY_CN = "cn";
         public const string DIRECTORY_COMPUTERS_PROPERTY_DNSHOST = "dNSHostName";
-        public const string DIRECTORY_USER_COMPUTERS_FILTER_PREFIX = "(&(sAMAccountType=805306368)(|(sAMAccountName=";
-        public const string DIRECTORY_USER_COMPUTERS_FILTER_SECOND = "*)(displayName=";
-        public const string DIRECTORY_USER_COMPUTERS_FILTER_THIRD = "*)(mail=";
-        public const string DIRECTORY_USER_COMPUTERS_FILTER_CLOSE = "*)))";
+        public const string DIRECTORY_PEOPLE_FILTER_PREFIX = "(&(sAMAccountType=805306368)(|(sAMAccountName=";
+        public const string DIRECTORY_PEOPLE_FILTER_SECOND = "*)(displayName=";
+        public const string DIRECTORY_PEOPLE_FILTER_THIRD = "*)(mail=";
+        public const string DIRECTORY_PEOPLE_FILTER_CLOSE = "*)))";
         public const string DIRECTORY_SOURCE_LABEL = "Active Directory";
         public const string DIRECTORY_COMPUTER_LABEL = "Computer";
 
-        public const string QWINSTA_PATH = "quser.exe";
-        public const string QWINSTA_COMMAND_PREFIX = "/server:";
-        public const string VISITOR_SESSION_REGEX = @"^.(\S+)\s+(\S*)\s+(\d+)\s+(\S+)\s+(\S+)";
+        public const string QUSER_PATH = "quser.exe";
+        public const string QUSER_COMMAND_PREFIX = "/server:";
+        public const string QUSER_SESSION_REGEX = @"^.(\S+)\s+(\S*)\s+(\d+)\s+(\S+)\s+(\S+)";
         public const string IDLE_TIME_PLUS_PATTERN = @"^\d+\+\d+:\d+$";
         public const string IDLE_TIME_PLUS_SPLIT = @"^(\d+)\+(\d+):(\d+)$";
         public const string IDLE_TIME_COLON_PATTERN = @"^\d+:\d+$";
@@ -55,18 +55,18 @@ namespace App
 
         public const string SESSION_HOST_LOG = "Microsoft-Windows-TerminalServices-LocalSessionManager/Operational";
         public const string SESSION_HOST_QUERY = "*[System[(EventID=21 or EventID=25)]]";
-        public const string BROKER_DATA_BODY_FQDN = @"<User>([^<\\]+\\[^<]+)</User>";
-        public const string BROKER_DATA_BODY_SAM = @"<User>([^<]+)</User>";
-        public const string BROKER_DATA_BODY_IP = @"<Address>(\d+\.\d+\.\d+\.\d+)</Address>";
-        public const string BROKER_DATA_BODY_CLIENT_IP = @"<Address>([^<]+)</Address>";
-        public const string BROKER_LOG = "Microsoft-Windows-TerminalServices-Gateway/Operational";
-        public const string BROKER_QUERY = "*[System[EventID=302]]";
-        public const string BROKER_USER_FQDN_PATTERN = @"The user ""([^""\\]+\\[^""]+)""";
-        public const string BROKER_USER_SAM_PATTERN = @"The user ""([^""]+)""";
-        public const string BROKER_IP_PATTERN = @"client computer ""([^""]+)""";
+        public const string SESSION_HOST_DATA_FQDN = @"<User>([^<\\]+\\[^<]+)</User>";
+        public const string SESSION_HOST_DATA_SAM = @"<User>([^<]+)</User>";
+        public const string SESSION_HOST_DATA_IP = @"<Address>(\d+\.\d+\.\d+\.\d+)</Address>";
+        public const string SESSION_HOST_DATA_CLIENT_IP = @"<Address>([^<]+)</Address>";
+        public const string GATEWAY_LOG = "Microsoft-Windows-TerminalServices-Gateway/Operational";
+        public const string GATEWAY_QUERY = "*[System[EventID=302]]";
+        public const string GATEWAY_USER_FQDN_PATTERN = @"The user ""([^""\\]+\\[^""]+)""";
+        public const string GATEWAY_USER_SAM_PATTERN = @"The user ""([^""]+)""";
+        public const string GATEWAY_IP_PATTERN = @"client computer ""([^""]+)""";
         public const string IDENTITY_FQDN_SEPARATOR = @"\";
 
-        public const string REGISTRY_FARM_PATH = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";
+        public const string REGISTRY_VERSION_PATH = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";
         public const string REGISTRY_BUILD_NUM = "UBR";
         public const string WMI_PATH_PREFIX = @"\\";
         public const string WMI_DISK_SCOPE = @"\root\cimv2";

@@ -26,7 +26,7 @@ namespace App
             try
             {
                 using var searcher = new DirectorySearcher(
-                    GraphicsConfig.PEOPLE_CONTACT_PROPERTY_SAM_LDAP + EscapeFilterValue(sam) + GraphicsConfig.PEOPLE_CONTACT_PROPERTY_CLOSE)
+                    GraphicsConfig.PEOPLE_CONTACT_FILTER_SAM + EscapeFilterValue(sam) + GraphicsConfig.PEOPLE_CONTACT_FILTER_CLOSE)
                 {
                     PropertiesToLoad =
                     {

@@ -21,8 +21,8 @@ namespace App
             {
                 try
                 {
-                    var query = new EventLogQuery(GraphicsConfig.BROKER_LOG, PathType.LogName,
-                        GraphicsConfig.BROKER_QUERY);
+                    var query = new EventLogQuery(GraphicsConfig.GATEWAY_LOG, PathType.LogName,
+                        GraphicsConfig.GATEWAY_QUERY);
                     query.ReverseDirection = true;
                     query.Session = new EventLogSession(h);
                     using var reader = new EventLogReader(query);
@@ -33,10 +33,10 @@ namespace App
                         try
                         {
                             string desc = rec.FormatDescription() ?? GraphicsConfig.EMPTY;
-                            string user = Regex.Match(desc, GraphicsConfig.BROKER_USER_FQDN_PATTERN).Groups[1].Value;
+                            string user = Regex.Match(desc, GraphicsConfig.GATEWAY_USER_FQDN_PATTERN).Groups[1].Value;
                             if (string.IsNullOrEmpty(user))
-                                user = Regex.Match(desc, GraphicsConfig.BROKER_USER_SAM_PATTERN).Groups[1].Value;
-                            string ip = Regex.Match(desc, GraphicsConfig.BROKER_IP_PATTERN).Groups[1].Value;
+                                user = Regex.Match(desc, GraphicsConfig.GATEWAY_USER_SAM_PATTERN).Groups[1].Value;
+                            string ip = Regex.Match(desc, GraphicsConfig.GATEWAY_IP_PATTERN).Groups[1].Value;
                             if (!string.IsNullOrEmpty(user) && !string.IsNullOrEmpty(ip))
                                 result.Add((user, ip, rec.TimeCreated.GetValueOrDefault()));
                         }
@@ -61,8 +61,8 @@ namespace App
             {
                 try
                 {
-                    var psi = new ProcessStartInfo(GraphicsConfig.QWINSTA_PATH,
-                        GraphicsConfig.QWINSTA_COMMAND_PREFIX + h)
+                    var psi = new ProcessStartInfo(GraphicsConfig.QUSER_PATH,
+                        GraphicsConfig.QUSER_COMMAND_PREFIX + h)
                     {
                         RedirectStandardOutput = true, UseShellExecute = false, CreateNoWindow = true
                     };
@@ -90,12 +90,12 @@ namespace App
                                 try
                                 {
                                     string xml = rec.ToXml();
-                                    string user = Regex.Match(xml, GraphicsConfig.BROKER_DATA_BODY_FQDN).Groups[1].Value;
+                                    string user = Regex.Match(xml, GraphicsConfig.SESSION_HOST_DATA_FQDN).Groups[1].Value;
                                     if (string.IsNullOrEmpty(user))
-                                        user = Regex.Match(xml, GraphicsConfig.BROKER_DATA_BODY_SAM).Groups[1].Value;
-                                    string addr = Regex.Match(xml, GraphicsConfig.BROKER_DATA_BODY_IP).Groups[1].Value;
+                                        user = Regex.Match(xml, GraphicsConfig.SESSION_HOST_DATA_SAM).Groups[1].Value;
+                                    string addr = Regex.Match(xml, GraphicsConfig.SESSION_HOST_DATA_IP).Groups[1].Value;
                                     if (string.IsNullOrEmpty(addr))
-                                        addr = Regex.Match(xml, GraphicsConfig.BROKER_DATA_BODY_CLIENT_IP).Groups[1].Value;
+                                        addr = Regex.Match(xml, GraphicsConfig.SESSION_HOST_DATA_CLIENT_IP).Groups[1].Value;
                                     if (!string.IsNullOrEmpty(user))
                                         brokerEvents.Add((user, addr, rec.TimeCreated.GetValueOrDefault()));
                                 }
@@ -107,7 +107,7 @@ namespace App
 
                     foreach (string line in sessions)
                     {
-                        var m = Regex.Match(line, GraphicsConfig.VISITOR_SESSION_REGEX);
+                        var m = Regex.Match(line, GraphicsConfig.QUSER_SESSION_REGEX);
                         if (!m.Success) continue;
 
                         string user = m.Groups[1].Value;
@@ -234,10 +234,10 @@ namespace App
             {
                 string filterValue = UserDirectory.EscapeFilterValue(name);
                 using var searcher = new DirectorySearcher(new DirectoryEntry(),
-                    GraphicsConfig.DIRECTORY_USER_COMPUTERS_FILTER_PREFIX + filterValue +
-                    GraphicsConfig.DIRECTORY_USER_COMPUTERS_FILTER_SECOND + filterValue +
-                    GraphicsConfig.DIRECTORY_USER_COMPUTERS_FILTER_THIRD + filterValue +
-                    GraphicsConfig.DIRECTORY_USER_COMPUTERS_FILTER_CLOSE);
+                    GraphicsConfig.DIRECTORY_PEOPLE_FILTER_PREFIX + filterValue +
+                    GraphicsConfig.DIRECTORY_PEOPLE_FILTER_SECOND + filterValue +
+                    GraphicsConfig.DIRECTORY_PEOPLE_FILTER_THIRD + filterValue +
+                    GraphicsConfig.DIRECTORY_PEOPLE_FILTER_CLOSE);
                 searcher.PropertiesToLoad.AddRange(new[] { GraphicsConfig.PEOPLE_CONTACT_PROPERTY_MAIL, GraphicsConfig.PEOPLE_CONTACT_PROPERTY_SAM });
                 searcher.PageSize = 500;
 
@@ -274,11 +274,11 @@ namespace App
                 {
                     int? build = (int?)Microsoft.Win32.RegistryKey
                         .OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, s)
-                        .OpenSubKey(GraphicsConfig.REGISTRY_FARM_PATH)?
+                        .OpenSubKey(GraphicsConfig.REGISTRY_VERSION_PATH)?
                         .GetValue(GraphicsConfig.REGISTRY_BUILD_NUM);
 
-                    var psi = new ProcessStartInfo(GraphicsConfig.QWINSTA_PATH,
-                        GraphicsConfig.QWINSTA_COMMAND_PREFIX + s)
+                    var psi = new ProcessStartInfo(GraphicsConfig.QUSER_PATH,
+                        GraphicsConfig.QUSER_COMMAND_PREFIX + s)
                     { RedirectStandardOutput = true, UseShellExecute = false, CreateNoWindow = true };
                     using var proc = Process.Start(psi);
                     var output = proc.StandardOutput.ReadToEndAsync();
