@@ -49,12 +49,12 @@ namespace DALTATRO_Remote.Tests
         [Fact]
         public void SearchFindsPeopleByTheStartOfAccountNameOrMail()
         {
-            ItemMetadata bob = Assert.Single(HostQueries.GetComputersByName("bjo"));
+            ItemMetadata bob = Assert.Single(HostQueries.GetPeopleByName("bjo"));
             Assert.Equal(("bob.jones@daltatro.test", "bjones"), (bob.Name, bob.Account));
-            Assert.Equal("alovelace", Assert.Single(HostQueries.GetComputersByName("Ada Lov")).Account);
-            Assert.Equal("alovelace", Assert.Single(HostQueries.GetComputersByName("ada.love")).Account);
-            Assert.Empty(HostQueries.GetComputersByName("*"));
-            Assert.Empty(HostQueries.GetComputersByName("RDSH"));
+            Assert.Equal("alovelace", Assert.Single(HostQueries.GetPeopleByName("Ada Lov")).Account);
+            Assert.Equal("alovelace", Assert.Single(HostQueries.GetPeopleByName("ada.love")).Account);
+            Assert.Empty(HostQueries.GetPeopleByName("*"));
+            Assert.Empty(HostQueries.GetPeopleByName("RDSH"));
         }
 
         [Fact]

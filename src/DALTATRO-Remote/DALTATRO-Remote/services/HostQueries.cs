@@ -12,10 +12,10 @@ namespace App
 {
     internal static class HostQueries
     {
-        public static List<(string user, string from, DateTime time)> ReadRecentEvents(IEnumerable<string> host)
+        public static List<(string user, string from, DateTime time)> ReadRecentEvents(IEnumerable<string> hosts)
         {
             var result = new List<(string, string, DateTime)>();
-            var hostList = host?.ToList() ?? new List<string>();
+            var hostList = hosts?.ToList() ?? new List<string>();
 
             foreach (string h in hostList)
             {
@@ -50,13 +50,13 @@ namespace App
 
         public static List<ItemMetadata> QueryHostsParallel(
             IEnumerable<string> hostnames,
-            IEnumerable<string> brokers,
-            List<(string user, string from, DateTime time)> allBrokerEvents = null)
+            IEnumerable<string> gateways,
+            List<(string user, string from, DateTime time)> gatewayEvents = null)
         {
             var bag = new ConcurrentBag<ItemMetadata>();
-            var brokerList = brokers?.ToList() ?? new List<string>();
-            if (allBrokerEvents == null)
-                allBrokerEvents = ReadRecentEvents(brokerList);
+            var gatewayList = gateways?.ToList() ?? new List<string>();
+            if (gatewayEvents == null)
+                gatewayEvents = ReadRecentEvents(gatewayList);
             Task.WaitAll(hostnames.Select(h => Task.Run(() =>
             {
                 try
@@ -73,7 +73,7 @@ namespace App
                         .Split('\n').Skip(1)
                         .Where(l => !string.IsNullOrWhiteSpace(l)).ToList();
 
-                    var brokerEvents = new List<(string user, string from, DateTime time)>();
+                    var hostEvents = new List<(string user, string from, DateTime time)>();
                     try
                     {
                         var cutoff = DateTime.Now.AddHours(-24);
@@ -97,7 +97,7 @@ namespace App
                                     if (string.IsNullOrEmpty(addr))
                                         addr = Regex.Match(xml, GraphicsConfig.SESSION_HOST_DATA_CLIENT_IP).Groups[1].Value;
                                     if (!string.IsNullOrEmpty(user))
-                                        brokerEvents.Add((user, addr, rec.TimeCreated.GetValueOrDefault()));
+                                        hostEvents.Add((user, addr, rec.TimeCreated.GetValueOrDefault()));
                                 }
                                 catch { }
                             }
@@ -146,20 +146,20 @@ namespace App
 
                         if (minutes < 0 || minutes > 1440) minutes = 0;
 
-                        var visitorMatch = brokerEvents
+                        var hostMatch = hostEvents
                             .Where(e => string.Equals(e.user, user, StringComparison.OrdinalIgnoreCase) || e.user.EndsWith(GraphicsConfig.IDENTITY_FQDN_SEPARATOR + user, StringComparison.OrdinalIgnoreCase))
                             .OrderByDescending(e => e.time).FirstOrDefault();
 
-                        string clientIp = visitorMatch.from;
-                        DateTime? loginTime = visitorMatch.time != default ? visitorMatch.time : (DateTime?)null;
+                        string clientIp = hostMatch.from;
+                        DateTime? loginTime = hostMatch.time != default ? hostMatch.time : (DateTime?)null;
 
-                        if (!string.IsNullOrEmpty(clientIp) && brokerList.Contains(clientIp))
+                        if (!string.IsNullOrEmpty(clientIp) && gatewayList.Contains(clientIp))
                         {
-                            var otherMatch = allBrokerEvents
+                            var gatewayMatch = gatewayEvents
                                 .Where(e => string.Equals(e.user, user, StringComparison.OrdinalIgnoreCase) || e.user.EndsWith(GraphicsConfig.IDENTITY_FQDN_SEPARATOR + user, StringComparison.OrdinalIgnoreCase))
                                 .OrderByDescending(e => e.time).FirstOrDefault();
-                            if (!string.IsNullOrEmpty(otherMatch.from))
-                                clientIp = otherMatch.from;
+                            if (!string.IsNullOrEmpty(gatewayMatch.from))
+                                clientIp = gatewayMatch.from;
                         }
 
                         bag.Add(new ItemMetadata
@@ -227,7 +227,7 @@ namespace App
             return result;
         }
 
-        public static List<ItemMetadata> GetComputersByName(string name)
+        public static List<ItemMetadata> GetPeopleByName(string name)
         {
             var result = new List<ItemMetadata>();
             try
@@ -243,16 +243,16 @@ namespace App
 
                 foreach (SearchResult entry in searcher.FindAll())
                 {
-                    string? title = entry.Properties[GraphicsConfig.PEOPLE_CONTACT_PROPERTY_MAIL].Count > 0
+                    string? mail = entry.Properties[GraphicsConfig.PEOPLE_CONTACT_PROPERTY_MAIL].Count > 0
                         ? entry.Properties[GraphicsConfig.PEOPLE_CONTACT_PROPERTY_MAIL][0]?.ToString()
                         : GraphicsConfig.EMPTY;
                     string? account = entry.Properties[GraphicsConfig.PEOPLE_CONTACT_PROPERTY_SAM].Count > 0
                         ? entry.Properties[GraphicsConfig.PEOPLE_CONTACT_PROPERTY_SAM][0]?.ToString()
                         : GraphicsConfig.EMPTY;
-                    if (!string.IsNullOrEmpty(title))
+                    if (!string.IsNullOrEmpty(mail))
                         result.Add(new ItemMetadata
                         {
-                            Name = title,
+                            Name = mail,
                             Account = account,
                             Source = GraphicsConfig.DIRECTORY_SOURCE_LABEL,
                             State = GraphicsConfig.FIELD_EMAIL,

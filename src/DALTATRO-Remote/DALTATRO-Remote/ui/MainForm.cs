@@ -87,7 +87,7 @@ namespace App
 
         private async void Search(string name)
         {
-            List<ItemMetadata> found = await Task.Run(() => HostQueries.GetComputersByName(name));
+            List<ItemMetadata> found = await Task.Run(() => HostQueries.GetPeopleByName(name));
             Fill(results, found.Select(r => new object[] { r.Name, r.Account }));
         }
 
