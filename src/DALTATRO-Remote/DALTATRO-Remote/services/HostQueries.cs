@@ -151,7 +151,7 @@ namespace App
                             .OrderByDescending(e => e.time).FirstOrDefault();
 
                         string clientIp = hostMatch.from;
-                        DateTime? loginTime = hostMatch.time != default ? hostMatch.time : (DateTime?)null;
+                        DateTime? loginTime = hostMatch.time != default ? hostMatch.time : null;
 
                         if (!string.IsNullOrEmpty(clientIp) && gatewayList.Contains(clientIp))
                         {
