@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DALTATRO_Remote.Tests
 {
-    // Jobs 1-5 against the sample directory in stubs/ (stubs/run serves it).
+    // Against the sample directory in stubs/ (stubs/run serves it).
     public class DirectoryTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DALTATRO_Remote.Tests
 {
-    // Jobs 6-8 against stand-in hosts that each test writes: quser.txt and event logs in STANDIN_HOSTS.
+    // Against stand-in hosts that each test writes: quser.txt and event logs in STANDIN_HOSTS.
     public class HostQueriesTests : IDisposable
     {
         private const string Gateway = "127.0.0.1";
